@@ -8,8 +8,6 @@ namespace ModbusSpecialUtility
     /*Utilites*/
     partial class MainForm
     {
-        public int clearToolStrip;
-
         private void hXToolStripMenuItem_Click(object sender, EventArgs e)
         {
             int iCur = this.textBox1.SelectionStart;
