@@ -167,6 +167,7 @@ namespace ModbusSpecialUtility
             Size size1 = new Size(0x25f, 0x359);
             this.flowLayoutPanel1.Size = size1;
             this.flowLayoutPanel1.TabIndex = 0;
+            this.flowLayoutPanel1.WrapContents = false;
             this.groupBox1.Anchor =  AnchorStyles.Left | AnchorStyles.Top | AnchorStyles.Right;
             this.groupBox1.Controls.Add(this.propertyGrid1);
             this.groupBox1.Controls.Add(this.listBox1);
@@ -289,7 +290,7 @@ namespace ModbusSpecialUtility
             Padding padding15 = new Padding(4);
             this.panel1.Margin = padding15;
             this.panel1.Name = "panel1";
-            Padding padding16 = new Padding(0xf2, 15, 15, 15);
+            Padding padding16 = new Padding(0xf2, 4, 15, 4);
             this.panel1.Padding = padding16;
             Size size12 = new Size(0x245, 0x4c);
             this.panel1.Size = size12;

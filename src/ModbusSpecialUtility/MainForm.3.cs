@@ -15,8 +15,9 @@ namespace ModbusSpecialUtility {
             Point Location = System.Windows.Forms.Cursor.Position;
             point = contextMenuStripAddInstruction.PointToClient(Location);
             point.X = width_offset + contextMenuStripAddInstruction.Width + 3;
-            this.hint.Show("", contextMenuStripAddInstruction, point);
-            this.hint.Show(HintStr, contextMenuStripAddInstruction, point);
+            point = this.PointToClient(contextMenuStripAddInstruction.PointToScreen(point));
+            this.hint.Show("", this, point);
+            this.hint.Show(HintStr, this, point);
         }
 
         private void InstrMenuClick(string HintStr) {
@@ -35,7 +36,7 @@ namespace ModbusSpecialUtility {
 
         private void toolStripMenuItem2_MouseLeave(object sender, EventArgs e) {
             if (this.hint != null) {
-                this.hint.Hide(contextMenuStripAddInstruction);
+                this.hint.Hide(this);
                 this.hint = (ToolTip)null;
             }
         }

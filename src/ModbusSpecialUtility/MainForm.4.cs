@@ -282,6 +282,8 @@ namespace ModbusSpecialUtility
 
             bVisible = (byte)( ( bNoConst ) ? 0 : 1 );
             hRToolStripMenuItem1.Visible = Convert.ToBoolean ( bVisible );
+            toolStripTextBox3.Visible = !bNoConst;
+            toolStripTextBox4.Visible = !bNoConst;
         }
         #endregion
 
@@ -296,16 +298,16 @@ namespace ModbusSpecialUtility
             this.hint.ToolTipIcon = ToolTipIcon.Info;
             Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
-            Point p = this.contextMenuStripAddArg2.PointToClient ( position );
-            this.hint.Show ( String.Empty, this.contextMenuStripAddArg2, p );
-            this.hint.Show ( "System register. AX ... JX write modbus\r\nconstants and registers is available.", this.contextMenuStripAddArg2, p );
+            Point p = this.PointToClient ( position );
+            this.hint.Show ( String.Empty, this, p );
+            this.hint.Show ( "System register. AX ... JX write modbus\r\nconstants and registers is available.", this, p );
         }
 
         private void aXToolStripMenuItem1_MouseLeave ( object sender, EventArgs e )
         {
             if ( this.hint != null )
             {
-                this.hint.Hide ( this.contextMenuStripAddArg2 );
+                this.hint.Hide ( this );
                 this.hint = null;
             }
 
@@ -320,9 +322,9 @@ namespace ModbusSpecialUtility
             this.hint.ToolTipIcon = ToolTipIcon.Info;
             Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
-            Point p = this.contextMenuStripAddArg2.PointToClient ( position );
-            this.hint.Show ( String.Empty, this.contextMenuStripAddArg2, p );
-            this.hint.Show ( "Discrete Inputs / DI[Address]\r\nReading the value of a discrete input.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this.contextMenuStripAddArg2, p );
+            Point p = this.PointToClient ( position );
+            this.hint.Show ( String.Empty, this, p );
+            this.hint.Show ( "Discrete Inputs / DI[Address]\r\nReading the value of a discrete input.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this, p );
         }
 
         private void cLToolStripMenuItem1_MouseHover ( object sender, EventArgs e )
@@ -334,9 +336,9 @@ namespace ModbusSpecialUtility
             this.hint.ToolTipIcon = ToolTipIcon.Info;
             Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
-            Point p = this.contextMenuStripAddArg2.PointToClient ( position );
-            this.hint.Show ( String.Empty, this.contextMenuStripAddArg2, p );
-            this.hint.Show ( "Coils / CL[Address]\r\nRead discrete output value.\r\n.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this.contextMenuStripAddArg2, p );
+            Point p = this.PointToClient ( position );
+            this.hint.Show ( String.Empty, this, p );
+            this.hint.Show ( "Coils / CL[Address]\r\nRead discrete output value.\r\n.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this, p );
         }
 
         private void iRToolStripMenuItem_MouseHover ( object sender, EventArgs e )
@@ -348,9 +350,9 @@ namespace ModbusSpecialUtility
             this.hint.ToolTipIcon = ToolTipIcon.Info;
             Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
-            Point p = this.contextMenuStripAddArg2.PointToClient ( position );
-            this.hint.Show ( String.Empty, this.contextMenuStripAddArg2, p );
-            this.hint.Show ( "Input Registers / IR[Address]\r\nReading the value of the input register.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this.contextMenuStripAddArg2, p );
+            Point p = this.PointToClient ( position );
+            this.hint.Show ( String.Empty, this, p );
+            this.hint.Show ( "Input Registers / IR[Address]\r\nReading the value of the input register.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this, p );
         }
 
         private void hRToolStripMenuItem1_MouseHover ( object sender, EventArgs e )
@@ -362,9 +364,9 @@ namespace ModbusSpecialUtility
             this.hint.ToolTipIcon = ToolTipIcon.Info;
             Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
-            Point p = this.contextMenuStripAddArg2.PointToClient ( position );
-            this.hint.Show ( String.Empty, this.contextMenuStripAddArg2, p );
-            this.hint.Show ( "Holding Registers / HR[Address]\r\nRead the value of the output register.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this.contextMenuStripAddArg2, p );
+            Point p = this.PointToClient ( position );
+            this.hint.Show ( String.Empty, this, p );
+            this.hint.Show ( "Holding Registers / HR[Address]\r\nRead the value of the output register.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this, p );
         }
 
         #endregion
@@ -380,16 +382,16 @@ namespace ModbusSpecialUtility
             this.hint.ToolTipIcon = ToolTipIcon.Info;
             Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
-            Point p = this.contextMenuStripAddArg1.PointToClient ( position );
-            this.hint.Show ( String.Empty, this.contextMenuStripAddArg1, p );
-            this.hint.Show ( "System register. AX ... GX write modbus\r\nconstants and registers is available.", this.contextMenuStripAddArg1, p );
+            Point p = this.PointToClient ( position );
+            this.hint.Show ( String.Empty, this, p );
+            this.hint.Show ( "System register. AX ... GX write modbus\r\nconstants and registers is available.", this, p );
         }
 
         private void aXToolStripMenuItem_MouseLeave ( object sender, EventArgs e )
         {
             if ( this.hint != null )
             {
-                this.hint.Hide ( this.contextMenuStripAddArg1 );
+                this.hint.Hide ( this );
                 this.hint = null;
             }
         }
@@ -403,9 +405,9 @@ namespace ModbusSpecialUtility
             this.hint.ToolTipIcon = ToolTipIcon.Info;
             Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
-            Point p = this.contextMenuStripAddArg1.PointToClient ( position );
-            this.hint.Show ( String.Empty, this.contextMenuStripAddArg1, p );
-            this.hint.Show ( "Coils / CL[Address]\r\nReading the value of a discrete output.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this.contextMenuStripAddArg1, p );
+            Point p = this.PointToClient ( position );
+            this.hint.Show ( String.Empty, this, p );
+            this.hint.Show ( "Coils / CL[Address]\r\nReading the value of a discrete output.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this, p );
         }
 
         private void hRToolStripMenuItem_MouseHover ( object sender, EventArgs e )
@@ -417,9 +419,9 @@ namespace ModbusSpecialUtility
             this.hint.ToolTipIcon = ToolTipIcon.Info;
             Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
-            Point p = this.contextMenuStripAddArg1.PointToClient ( position );
-            this.hint.Show ( String.Empty, this.contextMenuStripAddArg1, p );
-            this.hint.Show ( "Holding Registers / HR[Address]\r\nRead the value of the output register.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this.contextMenuStripAddArg1, p );
+            Point p = this.PointToClient ( position );
+            this.hint.Show ( String.Empty, this, p );
+            this.hint.Show ( "Holding Registers / HR[Address]\r\nRead the value of the output register.\r\nThe value in square brackets is the \r\naddress of the Modbus object.", this, p );
         }
 
         #endregion

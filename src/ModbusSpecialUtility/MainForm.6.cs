@@ -118,7 +118,7 @@ namespace ModbusSpecialUtility
             {
                 RegisterDef def = entry;
                 def.Address = def.Address == ErrorCodeAddress ? this.Device_descr.reset_error_register_address : def.Address == SaveParametersAddress ? this.Device_descr.save_parameters_register_addres : def.Address == ResetAddress ? this.Device_descr.reset_register_addres : def.Address;
-                if (def.Address != 0 && (def.Table == CombinedTable ? this.ShowCombinedTable : programmable))
+                if ((def.Address != 0 || entry.Address >= 0) && (def.Table == CombinedTable ? this.ShowCombinedTable : programmable))
                 {
                     defs.Add(def);
                 }
@@ -347,6 +347,7 @@ namespace ModbusSpecialUtility
             {
                 return;
             }
+            item->pending = 0;
             RegOperationResult result = (RegOperationResult) item->result;
             ushort[] value = { (ushort) item->value, (ushort) (item->value >> 16) };
             this.LogOperation(result, item->address, item->count, (TypeOperation) item->function, item->errCode, result == RegOperationResult.Success ? DataString(value, item->count) : "");

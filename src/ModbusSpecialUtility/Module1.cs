@@ -79,17 +79,12 @@ namespace ModbusSpecialUtility
         public static bool WaitForSingleObject(void* handle, uint milliseconds)
         {
             int timeout = milliseconds == uint.MaxValue ? Timeout.Infinite : (int) milliseconds;
-            Thread thread = FromHandle(handle) as Thread;
-            if (thread != null)
-            {
-                return thread.Join(timeout);
-            }
             AutoResetEvent ev;
             lock (events)
             {
                 events.TryGetValue((int) (long) handle, out ev);
             }
-            return ev != null && ev.WaitOne(timeout);
+            return ev != null ? ev.WaitOne(timeout) : ((Thread) FromHandle(handle)).Join(timeout);
         }
 
         public static void* StartThread(ThreadStart start)
@@ -202,7 +197,7 @@ namespace ModbusSpecialUtility
                     qItem_new* item = form.bxsd_registers_new != null ? form.bxsd_registers_new->pAll : null;
                     for (int i = 0; item != null && i < form.countAllReg && container->bTerminate == 0; i++, item++)
                     {
-                        if (item->active == 0)
+                        if (item->active == 0 || item->pending != 0)
                         {
                             continue;
                         }
@@ -235,6 +230,7 @@ namespace ModbusSpecialUtility
             {
                 item->value = data[0] | (item->count > 1 ? data[1] << 16 : 0);
             }
+            item->pending = 1;
             form.BeginInvoke(new ShowResFromQueue(form.ShowResFromQueueItem), new IntPtr(item));
         }
 

@@ -39,6 +39,8 @@ namespace ModbusSpecialUtility
     {
         [FieldOffset(8)] public byte active;
         [FieldOffset(9)] public byte enabled;
+        /// <summary>Set while a result waits to be shown, so polling goes no faster than the form.</summary>
+        [FieldOffset(10)] public byte pending;
         [FieldOffset(12)] public uint period;
         [FieldOffset(16)] public int result;
         [FieldOffset(20)] public int function;
