@@ -187,6 +187,7 @@ namespace ModbusSpecialUtility
                     this.dataGridView1.Rows[index].Cells[2].Style.BackColor = silver;
                     index++;
                 }
+                this.dataGridView1.Invalidate();
             }
             else
             {

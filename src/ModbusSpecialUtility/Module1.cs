@@ -290,6 +290,7 @@ namespace ModbusSpecialUtility
                 {
                     this.port.Close();
                 }
+                this.failed = true;
                 Marshal.FreeHGlobal((IntPtr) this.stat);
             }
         }
