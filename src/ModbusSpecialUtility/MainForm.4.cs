@@ -430,7 +430,7 @@ namespace ModbusSpecialUtility
 
         private void toolStripStatusLabel4_MouseHover ( object sender, EventArgs e )
         {
-            toolStripStatusLabel4_MouseLeave ( sender, e );
+            toolStripStatusLabel4_MouseLeave ( null, e );
             if ( toolStripStatusLabel4.Visible )
             {
                 this.Cursor = Cursors.Hand;
@@ -601,6 +601,10 @@ namespace ModbusSpecialUtility
 
         private void toolStripStatusLabel4_MouseLeave ( object sender, EventArgs e )
         {
+            if ( sender != null && this.toolStripStatusLabel4.Bounds.Contains ( this.statusStrip1.PointToClient ( Cursor.Position ) ) )
+            {
+                return;
+            }
             if ( this.hintErr != null )
             {
                 this.hintErr.Hide ( this.statusStrip1 );
