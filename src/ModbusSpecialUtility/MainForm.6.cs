@@ -191,7 +191,7 @@ namespace ModbusSpecialUtility
         }
 
         /// <summary>
-        /// Ends the polling thread and frees the tables.
+        /// Ends the polling thread, frees the tables and leaves Info and Log in the list.
         /// </summary>
         public void DestroyAllObject()
         {
@@ -226,6 +226,7 @@ namespace ModbusSpecialUtility
             this.dataGridView1.Rows.Clear();
             this.errCodeGlobal = 0;
             this.toolStripStatusLabel4.Visible = false;
+            this.UpdateMenuListItems(0, false, false, false, false, false, false, false, false);
         }
 
         /// <summary>
@@ -459,9 +460,17 @@ namespace ModbusSpecialUtility
 
         private void button_save_log_Click(object sender, EventArgs e)
         {
-            if (this.saveFileDialog_Log.ShowDialog(this) == DialogResult.OK)
+            if (this.saveFileDialog_Log.ShowDialog(this) != DialogResult.OK)
+            {
+                return;
+            }
+            try
             {
                 this.SaveLog(this.saveFileDialog_Log.FileName);
+            }
+            catch (Exception ex) when (ex is IOException || ex is UnauthorizedAccessException)
+            {
+                MessageBox.Show(this, ex.Message, "Save to file", MessageBoxButtons.OK, MessageBoxIcon.Error);
             }
         }
 
