@@ -4,7 +4,6 @@
 using System;
 using System.ComponentModel;
 using System.Globalization;
-using System.Linq;
 
 public class BooleanTypeConverter : BooleanConverter
 {
@@ -25,44 +24,11 @@ public class BooleanTypeConverter : BooleanConverter
 }
 
 /// <summary>
-/// Shows each enum value by a display text and takes that text back.
+/// Shows each polling period by its English text and takes that text back.
 /// </summary>
-public class DisplayEnumConverter : EnumConverter
+public class EnumPeriodConverter : EnumConverter
 {
-    private readonly Func<object, string> text;
-
-    public DisplayEnumConverter(Type type, Func<object, string> text) : base(type)
-    {
-        this.text = text;
-    }
-
-    public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destType)
-    {
-        if (destType == typeof(string) && value != null && value.GetType() == this.EnumType)
-        {
-            return this.text(value);
-        }
-        return base.ConvertTo(context, culture, value, destType);
-    }
-
-    public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
-    {
-        string str = value as string;
-        if (str != null)
-        {
-            object found = Enum.GetValues(this.EnumType).Cast<object>().FirstOrDefault(v => this.text(v) == str);
-            if (found != null)
-            {
-                return found;
-            }
-        }
-        return base.ConvertFrom(context, culture, value);
-    }
-}
-
-public class EnumPeriodConverter : DisplayEnumConverter
-{
-    public EnumPeriodConverter() : base(typeof(PeriodEnum), v => PeriodText((PeriodEnum) v))
+    public EnumPeriodConverter() : base(typeof(PeriodEnum))
     {
     }
 
@@ -70,6 +36,28 @@ public class EnumPeriodConverter : DisplayEnumConverter
     {
         int ms = (int) period * 10;
         return period == PeriodEnum._Минимальный ? "Minimal" : ms < 1000 ? ms + " ms" : ms / 1000 + " s";
+    }
+
+    public override object ConvertTo(ITypeDescriptorContext context, CultureInfo culture, object value, Type destType)
+    {
+        if (destType == typeof(string) && value is PeriodEnum)
+        {
+            return PeriodText((PeriodEnum) value);
+        }
+        return base.ConvertTo(context, culture, value, destType);
+    }
+
+    public override object ConvertFrom(ITypeDescriptorContext context, CultureInfo culture, object value)
+    {
+        string text = value as string;
+        foreach (PeriodEnum period in Enum.GetValues(typeof(PeriodEnum)))
+        {
+            if (PeriodText(period) == text)
+            {
+                return period;
+            }
+        }
+        return base.ConvertFrom(context, culture, value);
     }
 }
 

@@ -109,6 +109,12 @@ namespace ModbusSpecialUtility
             return true;
         }
 
+        /// <summary>How many operands a mnemonic of this form takes.</summary>
+        private static int ProgOperandCount(char form)
+        {
+            return form == 'N' ? 0 : "BSF".IndexOf(form) >= 0 ? 2 : 1;
+        }
+
         private static string ParseProgOperand(string s, out int kind, out long value)
         {
             s = s.Trim();
@@ -149,7 +155,7 @@ namespace ModbusSpecialUtility
                 return "unknown instruction \"" + mnemonic + "\"";
             }
             char form = ProgForms[op];
-            int count = form == 'N' ? 0 : "BSF".IndexOf(form) >= 0 ? 2 : 1;
+            int count = ProgOperandCount(form);
             string[] args = rest.Length == 0 ? new string[0] : rest.Split(',');
             if (args.Length != count)
             {
@@ -257,7 +263,7 @@ namespace ModbusSpecialUtility
                 return null;
             }
             char form = ProgForms[op];
-            int count = form == 'N' ? 0 : "BSF".IndexOf(form) >= 0 ? 2 : 1;
+            int count = ProgOperandCount(form);
             string text = ProgMnemonics[op];
             if (count > 0)
             {
