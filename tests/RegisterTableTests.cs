@@ -66,6 +66,13 @@ namespace ModbusSpecialUtility.Tests
             using (MainForm form = device.Open())
             {
                 Device.Assert(() => form.toolStripStatusLabel4.Visible && form.errCodeGlobal == 0x21, 3000);
+                form.Bounds = new Rectangle(0, 0, 600, 460);
+                Device.Pump(300);
+                Rectangle indicator = Harness.Get<StatusStrip>(form, "statusStrip1").RectangleToScreen(form.toolStripStatusLabel4.Bounds);
+                Cursor.Position = new Point(indicator.X + indicator.Width / 2, indicator.Y + indicator.Height / 2);
+                Harness.Call(form, "toolStripStatusLabel4_MouseHover", null, EventArgs.Empty);
+                Rectangle hint = Harness.Get<Control>(form.hintErr, "tooltip_window").Bounds;
+                Assert.True(form.Bounds.Contains(hint) && !hint.IntersectsWith(indicator), hint + " over " + indicator);
                 Harness.Call(form, "toolStripStatusLabel4_MouseDown", null, new MouseEventArgs(MouseButtons.Left, 1, 0, 0, 0));
                 Assert.Equal("5023h changed successfully", form.toolStripStatusLabel3.Text);
                 Assert.Equal(1, device.Lines("rx fc=6 addr=0x5023 value=0"));

@@ -515,6 +515,7 @@ namespace ModbusSpecialUtility
                         if ( errCodeGlobal != 0 )
                         {
                             strErrTemp += "\r\nClick the left mouse button to reset.";
+                            p = this.HintErrPoint ( strErrTemp );
                             this.hintErr.Show ( String.Empty, this.statusStrip1, p );
                             this.hintErr.Show ( strErrTemp, this.statusStrip1, p );
                         }
@@ -591,6 +592,7 @@ namespace ModbusSpecialUtility
                         if ( errCodeGlobal != 0 )
                         {
                             strErrTemp += "\r\nClick the left mouse button to reset.";
+                            p = this.HintErrPoint ( strErrTemp );
                             this.hintErr.Show ( string.Empty, this.statusStrip1, p );
                             this.hintErr.Show ( strErrTemp, this.statusStrip1, p );
                         }
@@ -611,6 +613,20 @@ namespace ModbusSpecialUtility
                 this.hintErr = null;
             }
             this.Cursor = Cursors.Default;
+        }
+
+        /// <summary>
+        /// Where the error hint is shown: above the status strip at its right end, so that it covers
+        /// neither the indicator nor runs off the window; its size comes from a cancelled popup.
+        /// </summary>
+        private Point HintErrPoint ( string text )
+        {
+            Size size = Size.Empty;
+            PopupEventHandler measure = ( s, a ) => { size = a.ToolTipSize; a.Cancel = true; };
+            this.hintErr.Popup += measure;
+            this.hintErr.Show ( text, this.statusStrip1, Point.Empty );
+            this.hintErr.Popup -= measure;
+            return new Point ( Math.Max ( 0, this.statusStrip1.Width - size.Width ), -size.Height );
         }
 
         #endregion
