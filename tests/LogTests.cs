@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -16,7 +17,11 @@ namespace ModbusSpecialUtility.Tests
             {
                 DataGridView log = Harness.Get<DataGridView>(form, "dataGridView2");
                 Device.Choose(form, "Log");
-                Device.Assert(() => log.Rows.Count >= 3, 4000);
+                form.Bounds = new System.Drawing.Rectangle(0, 0, 700, 300);
+                Device.Assert(() => log.Rows.Count >= 16, 6000);
+                Device.Pump(200);
+                ScrollBar bar = (ScrollBar) typeof(DataGridView).GetProperty("VerticalScrollBar", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(log);
+                Assert.True(bar.Visible && bar.Value > 0 && bar.Value + bar.LargeChange > bar.Maximum, bar.Value + " + " + bar.LargeChange + " of " + bar.Maximum);
                 Assert.Contains(log.Rows.Cast<DataGridViewRow>(), r => ((string) r.Cells[0].Value).StartsWith("ReadInputRegisters;  Dev.addr.=0x01; Reg.addr.=0x0000; Q-ty=4") && "Data =  0x03E9 0x0002 0x0001 0x0005 ".Equals(r.Cells[1].Value));
                 string path = Path.GetTempFileName();
                 Harness.Call(form, "SaveLog", path);

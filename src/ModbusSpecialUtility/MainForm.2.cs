@@ -440,6 +440,7 @@ namespace ModbusSpecialUtility
         {
             this.dataGridView2.Rows[e.RowIndex].DefaultCellStyle.BackColor = this.logColor;
             this.dataGridView2.FirstDisplayedScrollingRowIndex = e.RowIndex;
+            this.dataGridView2.CurrentCell = this.dataGridView2.Rows[e.RowIndex].Cells[0];
         }
 
         private void dataGridView2_SelectionChanged(object sender, EventArgs e)
