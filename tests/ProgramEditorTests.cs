@@ -1,6 +1,7 @@
 using System;
 using System.Drawing;
 using System.IO;
+using System.Reflection;
 using System.Windows.Forms;
 using Xunit;
 
@@ -69,6 +70,31 @@ namespace ModbusSpecialUtility.Tests
                 ContextMenuStrip menu = Harness.Get<ContextMenuStrip>(form, "contextMenuStripAddArg1");
                 Assert.True(menu.Visible);
                 menu.Close();
+            }
+        }
+
+        [Fact]
+        public void ConstantsTypedInAMenuBoxFollowEachOtherAndTheEditorGetsItsKeysBack()
+        {
+            using (MainForm form = new MainForm())
+            {
+                form.Show();
+                Harness.Call(form, "ShowPanel", 2);
+                TextBox box = Box(form);
+                ToolStripTextBox dec = Harness.Get<ToolStripTextBox>(form, "toolStripTextBox1");
+                box.Text = "FOR ";
+                foreach (string typed in new[] { "2", "5" })
+                {
+                    Point end = box.GetPositionFromCharIndex(box.TextLength);
+                    Harness.Call(form, "textBox1_MouseDown", box, new MouseEventArgs(MouseButtons.Right, 1, end.X + 40, end.Y + 2, 0));
+                    dec.Focus();
+                    dec.Text += typed;
+                    Harness.Call(form, "toolStripTextBox1_KeyDown", null, new KeyEventArgs(Keys.Return));
+                    Device.Pump(100);
+                }
+                Assert.Equal("FOR 2, 5", box.Text);
+                Assert.True(box.Focused && dec.Text == "dec");
+                Assert.Null(typeof(Application).GetProperty("KeyboardCapture", BindingFlags.Static | BindingFlags.NonPublic).GetValue(null));
             }
         }
 

@@ -268,6 +268,7 @@ namespace ModbusSpecialUtility {
                 textBox1.SelectionLength = 0;
                 textBox1.ScrollToCaret();
                 contextMenuStripAddConst.Close();
+                this.ProgEditorTakesKeysBack(cONSTToolStripMenuItem);
             }
         }
         //Edit constant
@@ -292,6 +293,7 @@ namespace ModbusSpecialUtility {
                 textBox1.SelectionLength = 0;
                 textBox1.ScrollToCaret();
                 contextMenuStripAddConst.Close();
+                this.ProgEditorTakesKeysBack(cONSTToolStripMenuItem);
             }
         }
         //Edit constant2
@@ -315,6 +317,7 @@ namespace ModbusSpecialUtility {
                 textBox1.SelectionLength = 0;
                 textBox1.ScrollToCaret();
                 contextMenuStripAddArg2.Close();
+                this.ProgEditorTakesKeysBack(cONSTToolStripMenuItem1);
             }
         }
         //Edit constant2
@@ -339,6 +342,7 @@ namespace ModbusSpecialUtility {
                 textBox1.SelectionLength = 0;
                 textBox1.ScrollToCaret();
                 contextMenuStripAddArg2.Close();
+                this.ProgEditorTakesKeysBack(cONSTToolStripMenuItem1);
             }
         }
 

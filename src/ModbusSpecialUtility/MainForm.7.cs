@@ -155,6 +155,17 @@ namespace ModbusSpecialUtility
             }
         }
 
+        /// <summary>
+        /// After a constant is inserted from an insertion menu's box, the editor takes the keys and the
+        /// focus back: under Mono a menu closed by Close() keeps the keyboard until one of its items is
+        /// clicked, so its title item is.
+        /// </summary>
+        private void ProgEditorTakesKeysBack(ToolStripItem title)
+        {
+            title.PerformClick();
+            this.textBox1.Focus();
+        }
+
         /// <summary>Program -> Syntax options: the instruction menu at the caret; its items show their hints on hover.</summary>
         private void подсказкаСинтаксисаToolStripMenuItem_Click(object sender, EventArgs e)
         {
