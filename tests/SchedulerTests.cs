@@ -36,6 +36,20 @@ namespace ModbusSpecialUtility.Tests
         }
     }
 
+    /// <summary>A line on which the device says nothing: each read waits out its timeout.</summary>
+    internal class SilentLine : ScriptedLine
+    {
+        public SilentLine() : base(false)
+        {
+        }
+
+        protected override int Receive(byte[] buffer, int offset, int count, int timeout)
+        {
+            System.Threading.Thread.Sleep(timeout);
+            return 0;
+        }
+    }
+
     public class SchedulerTests
     {
         private static byte[] Hex(string hex)
@@ -104,6 +118,23 @@ namespace ModbusSpecialUtility.Tests
             Assert.Equal(1L, typeof(ErrStatInfo).GetFields().Sum(f => Convert.ToInt64(f.GetValue(stat))));
             line.CollectErrorStatistic(stat);
             Assert.Equal(1L, typeof(ErrStatInfo).GetFields().Sum(f => Convert.ToInt64(f.GetValue(stat))));
+        }
+
+        [Fact]
+        public void CollectingTheCountersDoesNotWaitForAReply()
+        {
+            SilentLine line = new SilentLine { ReplyTimeout = 1500 };
+            byte errCode;
+            System.Threading.Thread poll = new System.Threading.Thread(() => line.Transaction(1, TypeOperation.ReadHoldingRegisters, 0x5023, 1, new ushort[1], out errCode));
+            poll.Start();
+            System.Threading.Thread.Sleep(200);
+            ErrStatInfo stat = new ErrStatInfo();
+            System.Diagnostics.Stopwatch watch = System.Diagnostics.Stopwatch.StartNew();
+            line.CollectErrorStatistic(stat);
+            Assert.True(watch.ElapsedMilliseconds < 500, watch.ElapsedMilliseconds + " ms");
+            poll.Join();
+            line.CollectErrorStatistic(stat);
+            Assert.Equal(1u, stat.NO_RESPONSE);
         }
 
         [Fact]

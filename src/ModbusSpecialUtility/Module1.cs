@@ -273,6 +273,8 @@ namespace ModbusSpecialUtility
         private readonly bool ascii;
         private readonly TErrorStatistic* stat;
         private bool failed;
+        /// <summary>Guards the counters alone, so that collecting them does not wait for a reply.</summary>
+        private readonly object counters = new object();
 
         public Scheduler(SerialPort port, bool ascii)
         {
@@ -297,7 +299,7 @@ namespace ModbusSpecialUtility
 
         public void CollectErrorStatistic(ErrStatInfo errStat)
         {
-            lock (this)
+            lock (this.counters)
             {
                 errStat.AddValues(this.stat);
                 *this.stat = new TErrorStatistic();
@@ -382,7 +384,10 @@ namespace ModbusSpecialUtility
                 catch (Exception ex) when (ex is System.IO.IOException || ex is InvalidOperationException || ex is UnauthorizedAccessException)
                 {
                     this.failed = true;
-                    this.stat->NO_RESPONSE++;
+                    lock (this.counters)
+                    {
+                        this.stat->NO_RESPONSE++;
+                    }
                     Disconnect_Click handler = this.disconnect;
                     if (handler != null && handler.Target is Control)
                     {
@@ -390,7 +395,10 @@ namespace ModbusSpecialUtility
                     }
                     return RegOperationResult.NoResponse;
                 }
-                return this.CheckReply(reply, node, function, count, data, out errCode);
+                lock (this.counters)
+                {
+                    return this.CheckReply(reply, node, function, count, data, out errCode);
+                }
             }
         }
 
