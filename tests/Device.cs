@@ -37,9 +37,13 @@ namespace ModbusSpecialUtility.Tests
             get { lock (this.output) return this.output.ToString(); }
         }
 
-        /// <summary>Counts the stand-in's output lines that hold every one of the parts given.</summary>
+        /// <summary>
+        /// Counts the stand-in's output lines that hold every one of the parts given, once the lines it
+        /// printed before its last reply have had time to arrive.
+        /// </summary>
         public int Lines(params string[] parts)
         {
+            Pump(100);
             return this.Output.Split('\n').Count(line => parts.All(line.Contains));
         }
 
