@@ -30,6 +30,7 @@ namespace ModbusSpecialUtility.Tests
                 Harness.Call(form, "очиститьЛогToolStripMenuItem_Click", null, EventArgs.Empty);
                 Device.Pump(2500);
                 Assert.Equal(0, log.Rows.Count);
+                Harness.Call(form, "dataGridView2_SelectionChanged", log, EventArgs.Empty);
                 Harness.Call(form, "остановитьЛогированиеToolStripMenuItem_Click", null, EventArgs.Empty);
                 Device.Assert(() => log.Rows.Count > 0, 3000);
                 form.отключитьToolStripMenuItem_Click(null, EventArgs.Empty);

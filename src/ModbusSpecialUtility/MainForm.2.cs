@@ -445,7 +445,10 @@ namespace ModbusSpecialUtility
 
         private void dataGridView2_SelectionChanged(object sender, EventArgs e)
         {
-            this.dataGridView2.Rows[this.dataGridView2.CurrentRow.Index].Selected = false;
+            if (this.dataGridView2.CurrentRow != null)
+            {
+                this.dataGridView2.Rows[this.dataGridView2.CurrentRow.Index].Selected = false;
+            }
         }
 
         private void timer1_Tick(object sender, EventArgs e)
