@@ -24,7 +24,10 @@ namespace ModbusSpecialUtility
         // Methods
         private unsafe void SetTypeRegQueue (int TypeReg)
         {
-            *((int*) ((byte*) this.__ptrItem.ToPointer() + 152)) = TypeReg;
+            if (this.__ptrItem != IntPtr.Zero)
+            {
+                *((int*) ((byte*) this.__ptrItem.ToPointer() + 152)) = TypeReg;
+            }
             return;
         }
 
