@@ -37,6 +37,7 @@ namespace ModbusSpecialUtility {
         private void toolStripMenuItem2_MouseLeave(object sender, EventArgs e) {
             if (this.hint != null) {
                 this.hint.Hide(this);
+                this.hint.Dispose();
                 this.hint = (ToolTip)null;
             }
         }

@@ -308,6 +308,7 @@ namespace ModbusSpecialUtility
             if ( this.hint != null )
             {
                 this.hint.Hide ( this );
+                this.hint.Dispose ();
                 this.hint = null;
             }
 
@@ -392,6 +393,7 @@ namespace ModbusSpecialUtility
             if ( this.hint != null )
             {
                 this.hint.Hide ( this );
+                this.hint.Dispose ();
                 this.hint = null;
             }
         }
@@ -610,6 +612,7 @@ namespace ModbusSpecialUtility
             if ( this.hintErr != null )
             {
                 this.hintErr.Hide ( this.statusStrip1 );
+                this.hintErr.Dispose ();
                 this.hintErr = null;
             }
             this.Cursor = Cursors.Default;

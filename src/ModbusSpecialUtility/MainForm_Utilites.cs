@@ -336,6 +336,7 @@ namespace ModbusSpecialUtility
             if (this.hint != null)
             {
                 this.hint.Hide(textBox3);
+                this.hint.Dispose();
                 this.hint = null;
             }
         }
@@ -360,6 +361,7 @@ namespace ModbusSpecialUtility
             if (this.hint != null)
             {
                 this.hint.Hide(textBox4);
+                this.hint.Dispose();
                 this.hint = null;
             }
         }
