@@ -76,111 +76,111 @@ namespace ModbusSpecialUtility {
             this.InstrMenuClick("JMP ");
         }
 
-        private void rJMPToolStripMenuItem4_MouseHover(object sender, EventArgs e) {
+        private void rJMPToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "RJMP [Address]\r\nUnconditional relative jump from the current address of the\r\nprogram being executed. Example: RJMP -50 - jump to 50 addresses\r\nbefore the current address.", 0);
         }
-        private void toolStripMenuItem4_MouseLeave(object sender, EventArgs e) {
+        private void rJMPToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
-        private void toolStripMenuItem4_Click(object sender, EventArgs e) {
+        private void rJMPToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("RJMP ");
         }
 
-        private void jMPToolStripMenuItem1_MouseHover(object sender, EventArgs e) {
+        private void jEToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "JE [Address]\r\nA conditional absolute jump to the specified address of the \r\nexecuting program. Transition condition: values in the system\r\nregisters AX and BX are equal.\r\nExample: JE 100 - jump to address 100 if AX is equal to BX.", 0);
         }
 
-        private void jMPToolStripMenuItem1_MouseLeave(object sender, EventArgs e) {
+        private void jEToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
-        private void jMPToolStripMenuItem1_Click(object sender, EventArgs e) {
+        private void jEToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("JE ");
         }
-        private void toolStripMenuItem5_MouseHover(object sender, EventArgs e) {
+        private void rJEToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "RJE [Address]\r\nConditional relative jump from the current address of the \r\nexecuting program. Transition condition: values in the system\r\nregisters AX and BX are equal.\r\nExample: RJE 100 - jump down to 100 addresses if AX is equal to BX.", 0);
         }
-        private void toolStripMenuItem5_MouseLeave(object sender, EventArgs e) {
+        private void rJEToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
 
-        private void toolStripMenuItem5_Click(object sender, EventArgs e) {
+        private void rJEToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("RJE ");
         }
 
-        private void jMPToolStripMenuItem2_MouseHover(object sender, EventArgs e) {
+        private void jNEToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "JNE [Address]\r\nA conditional absolute jump to the specified address of the\r\nexecuting program. Transition condition: values in the\r\nsystem registers AX and BX are not equal.\r\nExample: JE 150 - jump to address 150 if AX is not equal to BX.", 0);
         }
 
-        private void jMPToolStripMenuItem2_MouseLeave(object sender, EventArgs e) {
+        private void jNEToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
 
-        private void jMPToolStripMenuItem2_Click(object sender, EventArgs e) {
+        private void jNEToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("JNE ");
         }
-        private void toolStripMenuItem6_MouseHover(object sender, EventArgs e) {
+        private void rJNEToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "RJNE [Address]\r\nConditional relative jump from the current address of the\r\nexecuting program. Transition condition: values in the\r\nsystem registers AX and BX are not equal.\r\nExample: RJE -150 - jump 150 addresses before the current\r\naddress if AX is not equal to BX.", 0);
         }
 
-        private void toolStripMenuItem6_MouseLeave(object sender, EventArgs e) {
+        private void rJNEToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
 
-        private void toolStripMenuItem6_Click(object sender, EventArgs e) {
+        private void rJNEToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("RJNE ");
         }
 
-        private void jMPToolStripMenuItem3_MouseHover(object sender, EventArgs e) {
+        private void jGToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "JG [Address]\r\nA conditional absolute jump to the specified address of the\r\nexecuting program. Transition condition: the value of the\r\nsystem register AX is greater than the value of BX.\r\nExample: JG 30 - jump to address 30 if AX is greater than BX.", 0);
         }
 
-        private void jMPToolStripMenuItem3_MouseLeave(object sender, EventArgs e) {
+        private void jGToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
 
-        private void jMPToolStripMenuItem3_Click(object sender, EventArgs e) {
+        private void jGToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("JG ");
         }
 
-        private void toolStripMenuItem7_MouseHover(object sender, EventArgs e) {
+        private void rJGToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "RJG [Address]\r\nConditional relative jump from the current address of the\r\nexecuting program. Transition condition: the value of the\r\nsystem register AX is greater than the value of BX.\r\nExample: RJG -30 - jump 30 addresses before the current\r\naddress if AX is greater than BX.", 0);
         }
-        private void toolStripMenuItem7_MouseLeave(object sender, EventArgs e) {
+        private void rJGToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
 
-        private void toolStripMenuItem7_Click(object sender, EventArgs e) {
+        private void rJGToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("RJG ");
         }
 
-        private void jMPToolStripMenuItem4_MouseHover(object sender, EventArgs e) {
+        private void jLToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "JL [Address]\r\nA conditional absolute jump to the specified address of the\r\nexecuting program. Transition condition: the value of the\r\nsystem register AX is less than the value of BX.\r\nExample: JL 10 - jump to address 10 if AX is less than BX.", 0);
         }
-        private void jMPToolStripMenuItem4_MouseLeave(object sender, EventArgs e) {
+        private void jLToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
 
-        private void jMPToolStripMenuItem4_Click(object sender, EventArgs e) {
+        private void jLToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("JL ");
         }
 
-        private void toolStripMenuItem8_MouseHover(object sender, EventArgs e) {
+        private void rJLToolStripMenuItem_MouseHover(object sender, EventArgs e) {
             this.ShowAddInstructionHint(sender, e,
 "RJL [Address]\r\nConditional relative jump from the current address of the\r\nexecuting program.Transition condition : the value of the\r\nsystem register AX is less than the value of BX.\r\nExample: RJG 10 - jump down to 10 addresses if AX is less than BX.", 0);
         }
-        private void toolStripMenuItem8_MouseLeave(object sender, EventArgs e) {
+        private void rJLToolStripMenuItem_MouseLeave(object sender, EventArgs e) {
             this.toolStripMenuItem2_MouseLeave(sender, e);
         }
 
-        private void toolStripMenuItem8_Click(object sender, EventArgs e) {
+        private void rJLToolStripMenuItem_Click(object sender, EventArgs e) {
             this.InstrMenuClick("RJL ");
         }
 
