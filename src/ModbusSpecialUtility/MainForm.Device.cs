@@ -183,8 +183,7 @@ namespace ModbusSpecialUtility
                 int index = 0;
                 while (index < count)
                 {
-                    Color silver = Color.Silver;
-                    this.dataGridView1.Rows[index].Cells[2].Style.BackColor = silver;
+                    this.dataGridView1.Rows[index].Cells[2].Style.BackColor = Color.Silver;
                     index++;
                 }
                 this.dataGridView1.Invalidate();
@@ -327,7 +326,6 @@ namespace ModbusSpecialUtility
 
         private string GetLogString_OperationResult(RegOperationResult operation_result, TypeOperation _TypeOperation, byte error_code, string data_string)
         {
-            string str;
             switch (operation_result)
             {
                 case RegOperationResult.Success:
@@ -353,8 +351,7 @@ namespace ModbusSpecialUtility
                 }
                 case RegOperationResult.ErrorCode:
                     this.logColor = Color.Yellow;
-                    str = string.Format("The device responded with an error 0x{0:X2}", error_code);
-                    return str;
+                    return string.Format("The device responded with an error 0x{0:X2}", error_code);
 
                 case RegOperationResult.NoResponse:
                 {
@@ -389,9 +386,9 @@ namespace ModbusSpecialUtility
 
         private void PrintLog_OperationResult(RegOperationResult operation_result, ushort RegAddr, byte devAddr, ushort countRegs, TypeOperation _TypeOperation, byte error_code, string data_string)
         {
-            string str = this.GetLogString_OperationRequest(RegAddr, devAddr, countRegs, _TypeOperation, data_string);
-            string str2 = this.GetLogString_OperationResult(operation_result, _TypeOperation, error_code, data_string);
-            this.dataGridView2.Rows.Add(new object[] { str, str2 });
+            string request = this.GetLogString_OperationRequest(RegAddr, devAddr, countRegs, _TypeOperation, data_string);
+            string response = this.GetLogString_OperationResult(operation_result, _TypeOperation, error_code, data_string);
+            this.dataGridView2.Rows.Add(new object[] { request, response });
         }
 
         private void выходToolStripMenuItem_Click(object sender, EventArgs e)
@@ -415,11 +412,9 @@ namespace ModbusSpecialUtility
                 this.hScheduler = null;
                 this.подключитьToolStripMenuItem.Enabled = true;
                 this.отключитьToolStripMenuItem.Enabled = false;
-                Color silver = SystemColors.Control;
-                Color red = Color.Red;
-                this.toolStripStatusLabel1.BackColor = red;
+                this.toolStripStatusLabel1.BackColor = Color.Red;
                 this.toolStripStatusLabel1.Text = "COM-port not connected";
-                this.toolStripStatusLabel2.BackColor = silver;
+                this.toolStripStatusLabel2.BackColor = SystemColors.Control;
                 this.toolStripStatusLabel2.Text = "";
                 this.toolStripStatusLabel3.Text = "";
                 this.bConnect = false;
@@ -453,30 +448,26 @@ namespace ModbusSpecialUtility
 
         private void timer1_Tick(object sender, EventArgs e)
         {
-            Color red = Color.Red;
-            if (this.toolStripStatusLabel4.BackColor == red)
+            if (this.toolStripStatusLabel4.BackColor == Color.Red)
             {
-                Color yellow = Color.Yellow;
-                this.toolStripStatusLabel4.BackColor = yellow;
+                this.toolStripStatusLabel4.BackColor = Color.Yellow;
             }
             else
             {
-                Color color3 = Color.Red;
-                this.toolStripStatusLabel4.BackColor = color3;
+                this.toolStripStatusLabel4.BackColor = Color.Red;
             }
             if (this.panel6.Visible && (!this.LogDisable && this.GetCyclePollingEnabled()))
             {
                 this.listBox1_SelectedIndexChanged(null, null);
             }
-            int clearToolStrip = this.clearToolStrip;
-            if (clearToolStrip == 0)
+            if (this.clearToolStrip == 0)
             {
                 this.toolStripStatusLabel3.Text = "";
                 this.toolStripProgressBar1.Visible = false;
             }
             else
             {
-                this.clearToolStrip = clearToolStrip - 1;
+                this.clearToolStrip--;
             }
         }
 
@@ -600,31 +591,10 @@ namespace ModbusSpecialUtility
                 this.ResetToolStripMenuItem.Enabled = false;
                 this.ResetToolStripMenuItem.Visible = false;
             }
-            device_descr_type device_descr = this.Device_descr;
-            if (device_descr.service_menu_active)
+            if (this.Device_descr.service_menu_active)
             {
-                bool flag3;
-                byte num;
-                device_descr_type type2 = this.Device_descr;
-                if (!type2.service_menu_allowed)
-                {
-                    flag3 = false;
-                }
-                else
-                {
-                    flag3 = true;
-                }
-                this.сервисToolStripMenuItem.Enabled = flag3;
-                type2 = this.Device_descr;
-                if (type2.service_menu_allowed && type2.service_menu_active)
-                {
-                    num = 1;
-                }
-                else
-                {
-                    num = 0;
-                }
-                this.сервисToolStripMenuItem.Visible = num != 0;
+                this.сервисToolStripMenuItem.Enabled = this.Device_descr.service_menu_allowed;
+                this.сервисToolStripMenuItem.Visible = this.Device_descr.service_menu_allowed && this.Device_descr.service_menu_active;
             }
             else
             {
@@ -654,23 +624,23 @@ namespace ModbusSpecialUtility
 
         public unsafe void DeviceIdSpoted(ushort hw_major, ushort hw_minor, ushort fw_major, ushort fw_minor)
         {
-            Color silver = Color.Silver;
+            Color statusColor = Color.Silver;
             if ((this.hScheduler != null) && !this.the_same_device(hw_major, hw_minor, fw_major, fw_minor))
             {
                 this.Device_descr.ModelName = this.GetModelNameByHW(hw_major);
                 if (this.Device_descr.ModelName == "Unknown")
                 {
-                    silver = Color.Yellow;
+                    statusColor = Color.Yellow;
                     this.reset_device_description();
                 }
                 else
                 {
-                    silver = Color.LimeGreen;
+                    statusColor = Color.LimeGreen;
                 }
                 this.UpdateDeviceServiceValues(hw_major, hw_minor, fw_major, fw_minor);
                 this.UpdateInterfaceFunctions();
-                this.toolStripStatusLabel1.BackColor = silver;
-                this.toolStripStatusLabel2.BackColor = silver;
+                this.toolStripStatusLabel1.BackColor = statusColor;
+                this.toolStripStatusLabel2.BackColor = statusColor;
                 if (this.Device_descr.ModelName != "Unknown")
                 {
                     this.toolStripStatusLabel1.Text = this.comPortStr + " connected to ";

@@ -38,7 +38,7 @@ namespace ModbusSpecialUtility {
             if (this.hint != null) {
                 this.hint.Hide(this);
                 this.hint.Dispose();
-                this.hint = (ToolTip)null;
+                this.hint = null;
             }
         }
 

@@ -262,26 +262,13 @@ namespace ModbusSpecialUtility
         }
         private void contextMenuStripAddArg2_Opening ( object sender, System.ComponentModel.CancelEventArgs e )
         {
-            byte bVisible = (byte)( ( bNoConst ) ? 0 : 1 );
-            cONSTToolStripMenuItem1.Visible = Convert.ToBoolean ( bVisible );
-
-            bVisible = (byte)( ( bNoConst ) ? 0 : 1 );
-            toolStripSeparator5.Visible = Convert.ToBoolean ( bVisible );
-
-            bVisible = (byte)( ( bNoConst ) ? 0 : 1 );
-            toolStripSeparator4.Visible = Convert.ToBoolean ( bVisible );
-
-            bVisible = (byte)( ( bNoConst ) ? 0 : 1 );
-            dIToolStripMenuItem.Visible = Convert.ToBoolean ( bVisible );
-
-            bVisible = (byte)( ( bNoConst ) ? 0 : 1 );
-            cLToolStripMenuItem1.Visible = Convert.ToBoolean ( bVisible );
-
-            bVisible = (byte)( ( bNoConst ) ? 0 : 1 );
-            iRToolStripMenuItem.Visible = Convert.ToBoolean ( bVisible );
-
-            bVisible = (byte)( ( bNoConst ) ? 0 : 1 );
-            hRToolStripMenuItem1.Visible = Convert.ToBoolean ( bVisible );
+            cONSTToolStripMenuItem1.Visible = !bNoConst;
+            toolStripSeparator5.Visible = !bNoConst;
+            toolStripSeparator4.Visible = !bNoConst;
+            dIToolStripMenuItem.Visible = !bNoConst;
+            cLToolStripMenuItem1.Visible = !bNoConst;
+            iRToolStripMenuItem.Visible = !bNoConst;
+            hRToolStripMenuItem1.Visible = !bNoConst;
             toolStripTextBox3.Visible = !bNoConst;
             toolStripTextBox4.Visible = !bNoConst;
         }
@@ -296,7 +283,6 @@ namespace ModbusSpecialUtility
             this.hint = new ToolTip ();
             this.hint.IsBalloon = true;
             this.hint.ToolTipIcon = ToolTipIcon.Info;
-            Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
             Point p = this.PointToClient ( position );
             this.hint.Show ( String.Empty, this, p );
@@ -321,7 +307,6 @@ namespace ModbusSpecialUtility
             this.hint = new ToolTip ();
             this.hint.IsBalloon = true;
             this.hint.ToolTipIcon = ToolTipIcon.Info;
-            Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
             Point p = this.PointToClient ( position );
             this.hint.Show ( String.Empty, this, p );
@@ -335,7 +320,6 @@ namespace ModbusSpecialUtility
             this.hint = new ToolTip ();
             this.hint.IsBalloon = true;
             this.hint.ToolTipIcon = ToolTipIcon.Info;
-            Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
             Point p = this.PointToClient ( position );
             this.hint.Show ( String.Empty, this, p );
@@ -349,7 +333,6 @@ namespace ModbusSpecialUtility
             this.hint = new ToolTip ();
             this.hint.IsBalloon = true;
             this.hint.ToolTipIcon = ToolTipIcon.Info;
-            Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
             Point p = this.PointToClient ( position );
             this.hint.Show ( String.Empty, this, p );
@@ -363,7 +346,6 @@ namespace ModbusSpecialUtility
             this.hint = new ToolTip ();
             this.hint.IsBalloon = true;
             this.hint.ToolTipIcon = ToolTipIcon.Info;
-            Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
             Point p = this.PointToClient ( position );
             this.hint.Show ( String.Empty, this, p );
@@ -381,7 +363,6 @@ namespace ModbusSpecialUtility
             this.hint = new ToolTip ();
             this.hint.IsBalloon = true;
             this.hint.ToolTipIcon = ToolTipIcon.Info;
-            Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
             Point p = this.PointToClient ( position );
             this.hint.Show ( String.Empty, this, p );
@@ -405,7 +386,6 @@ namespace ModbusSpecialUtility
             this.hint = new ToolTip ();
             this.hint.IsBalloon = true;
             this.hint.ToolTipIcon = ToolTipIcon.Info;
-            Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
             Point p = this.PointToClient ( position );
             this.hint.Show ( String.Empty, this, p );
@@ -419,7 +399,6 @@ namespace ModbusSpecialUtility
             this.hint = new ToolTip ();
             this.hint.IsBalloon = true;
             this.hint.ToolTipIcon = ToolTipIcon.Info;
-            Cursor cursor = this.Cursor;
             Point position = Cursor.Position;
             Point p = this.PointToClient ( position );
             this.hint.Show ( String.Empty, this, p );
@@ -448,8 +427,7 @@ namespace ModbusSpecialUtility
                     this.hintErr.ToolTipIcon = ToolTipIcon.Warning;
                 }
 
-                Cursor cursor = this.Cursor;
-                Point position = Cursor.Position;
+                    Point position = Cursor.Position;
                 Point p = this.statusStrip1.PointToClient ( position );
 
                 switch ( hwMajorGlobal )

@@ -427,15 +427,13 @@ namespace ModbusSpecialUtility
         private void chbxCyclicPolling_CheckedChanged(object sender, EventArgs e)
         {
             chbxCyclicPolling2.Checked = chbxCyclicPolling.Checked;
-            byte bval = (chbxCyclicPolling.Checked ? (byte)0 : (byte)1);
-            SetCyclePollingEnabled(bval != 0);
+            SetCyclePollingEnabled(!chbxCyclicPolling.Checked);
         }
 
         private void chbxCyclicPolling2_CheckedChanged(object sender, EventArgs e)
         {
             chbxCyclicPolling.Checked = chbxCyclicPolling2.Checked;
-            byte bval = (chbxCyclicPolling.Checked ? (byte)0 : (byte)1);
-            SetCyclePollingEnabled(bval != 0);
+            SetCyclePollingEnabled(!chbxCyclicPolling.Checked);
         }
 
 
