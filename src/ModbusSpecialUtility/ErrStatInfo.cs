@@ -22,7 +22,6 @@ namespace ModbusSpecialUtility
         // Methods
         public ErrStatInfo()
         { 
-            return;
         }
 
         /// <summary>
@@ -54,7 +53,6 @@ namespace ModbusSpecialUtility
             this.SERVER_DEVICE_FAILURE = this.SERVER_DEVICE_FAILURE + *((int*) (stat + 32));
             this.SLAVE_BUSY = this.SLAVE_BUSY + *((int*) (stat + 36));
             this.UNKNOWN = this.UNKNOWN + *((int*) (stat + 40));
-            return;
         }
 
         /// <summary>
@@ -70,19 +68,17 @@ namespace ModbusSpecialUtility
             this.ILLEGAL_DATA_VALUE = 0;
             this.ILLEGAL_FUNCTION = 0;
             this.NO_CMD = 0;
-            this.NO_RESPONSE = (uint) 0;
+            this.NO_RESPONSE = 0;
             this.RC_INCOR = 0;
             this.RC_SIZE = 0;
             this.SERVER_DEVICE_FAILURE = 0;
             this.SLAVE_BUSY = 0;
             this.UNKNOWN = 0;
-            return;
         }
 
         protected virtual void Dispose ([MarshalAs(UnmanagedType.U1)] bool disposing)
 
         {
-            return;
         }
 
         public void Dispose ()
@@ -90,7 +86,6 @@ namespace ModbusSpecialUtility
         {
             this.Dispose(true);
             GC.SuppressFinalize(this);
-            return;
         }
 
 

@@ -28,7 +28,6 @@ namespace ModbusSpecialUtility
             {
                 *((int*) ((byte*) this.__ptrItem.ToPointer() + 152)) = TypeReg;
             }
-            return;
         }
 
         /// <summary>
@@ -146,54 +145,42 @@ namespace ModbusSpecialUtility
             // Every status helper casts __form to MainForm, so __form must be a MainForm or the
             // cast throws. reg_addr_str should come without a suffix, since these messages append
             // the h.
-            Color color = Color.Aqua;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.BackColor = color;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.Text = (reg_addr_str + "h changed successfully");
-            return;
+            ((MainForm) this.__form).toolStripStatusLabel3.BackColor = Color.Aqua;
+            ((MainForm) this.__form).toolStripStatusLabel3.Text = (reg_addr_str + "h changed successfully");
         }
 
         private void inform_message_error (string reg_addr_str, string error_code)
 
         {
-            Color color = Color.Orange;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.BackColor = color;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.Text = string.Concat(new object[] {reg_addr_str, "h write error, code ", error_code, "h"});
-            return;
+            ((MainForm) this.__form).toolStripStatusLabel3.BackColor = Color.Orange;
+            ((MainForm) this.__form).toolStripStatusLabel3.Text = string.Concat(new object[] {reg_addr_str, "h write error, code ", error_code, "h"});
         }
 
         private void inform_message_no_response (string reg_addr_str)
 
         {
-            Color color = Color.Red;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.BackColor = color;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.Text = (reg_addr_str + "h not changed, device did not respond");
-            return;
+            ((MainForm) this.__form).toolStripStatusLabel3.BackColor = Color.Red;
+            ((MainForm) this.__form).toolStripStatusLabel3.Text = (reg_addr_str + "h not changed, device did not respond");
         }
 
         private void inform_message_read_only (string reg_addr_str)
 
         {
-            Color color = Color.OrangeRed;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.BackColor = color;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.Text = (reg_addr_str + "h does not support writing");
-            return;
+            ((MainForm) this.__form).toolStripStatusLabel3.BackColor = Color.OrangeRed;
+            ((MainForm) this.__form).toolStripStatusLabel3.Text = (reg_addr_str + "h does not support writing");
         }
 
         private void inform_message_incorrect_data_type ()
         {
-            Color color = Color.Red;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.BackColor = color;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.Text = "Incorrect data type";
-            return;
+            ((MainForm) this.__form).toolStripStatusLabel3.BackColor = Color.Red;
+            ((MainForm) this.__form).toolStripStatusLabel3.Text = "Incorrect data type";
         }
 
         private void inform_message_incorrect_data_input ()
 
         {
-            Color color = Color.Red;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.BackColor = color;
-            ((ModbusSpecialUtility.MainForm) this.__form).toolStripStatusLabel3.Text = "Incorrect entry in the \"Value\" field";
-            return;
+            ((MainForm) this.__form).toolStripStatusLabel3.BackColor = Color.Red;
+            ((MainForm) this.__form).toolStripStatusLabel3.Text = "Incorrect entry in the \"Value\" field";
         }
 
         /// <summary>
@@ -218,7 +205,6 @@ namespace ModbusSpecialUtility
                     this.inform_message_successfull(reg_addr_str);
                 }
             }
-            return;
         }
 
         private unsafe int GetCountReg ()
@@ -238,7 +224,7 @@ namespace ModbusSpecialUtility
                     case 4:
                     case 23:
                     {
-                        return (int) (*((ushort*) (item + 28)));
+                        return *((ushort*) (item + 28));
                     }
                 }
                 return 0;
@@ -249,7 +235,6 @@ namespace ModbusSpecialUtility
         protected virtual void Dispose ([MarshalAs(UnmanagedType.U1)] bool disposing)
 
         {
-            return;
         }
 
         public void Dispose ()
@@ -257,7 +242,6 @@ namespace ModbusSpecialUtility
         {
             this.Dispose(true);
             GC.SuppressFinalize(this);
-            return;
         }
 
 
@@ -292,7 +276,6 @@ namespace ModbusSpecialUtility
                 // shows the new value at once.
                 this.ENABLE = value;
                 this.SetEnableQueue(value);
-                return;
             }
         }
 
@@ -304,7 +287,6 @@ namespace ModbusSpecialUtility
             {
                 this.PERIOD = value;
                 this.SetPeriodQueue((uint) value);
-                return;
             }
         }
 
@@ -319,7 +301,6 @@ namespace ModbusSpecialUtility
                 // with it. bValue and dValue name this property in their DynamicPropertyFilter
                 // attributes.
                 this.SetTypeRegQueue((int) value);
-                return;
             }
         }
 
@@ -348,7 +329,6 @@ namespace ModbusSpecialUtility
             set
             {
                 this.SetValue(value);
-                return;
             }
         }
 
