@@ -48,9 +48,8 @@ namespace ModbusSpecialUtility
             int num;
             // GCHandle.Alloc gives a handle to the form whose IntPtr is converted to void* and
             // stored before it is passed to Module1.
-            void* voidPtr = (void*) GCHandle.ToIntPtr(GCHandle.Alloc(this)).ToPointer();
-            this.pConnectForm = voidPtr;
-            Module1.ChangeHardwareConfigEvent_SetHandlerAddr((void*) Module1.tk, voidPtr);
+            this.pConnectForm = GCHandle.ToIntPtr(GCHandle.Alloc(this)).ToPointer();
+            Module1.ChangeHardwareConfigEvent_SetHandlerAddr(Module1.tk, this.pConnectForm);
             this.groupBox1.Text = "Select COM Port";
             this.groupBox2.Text = "Controller connection parameters via RS-485";
             this.button1.Text = "Connect";
@@ -120,10 +119,9 @@ namespace ModbusSpecialUtility
         /// </summary>
         private void DisposeComponents()
         {
-            IContainer components = this.components;
-            if (components != null)
+            if (this.components != null)
             {
-                components.Dispose();
+                this.components.Dispose();
             }
         }
 
@@ -344,16 +342,16 @@ namespace ModbusSpecialUtility
         /// </summary>
         public unsafe void InitDevInfoClass(ComDevInfo pClass, TCOMPort_Device* pDev)
         {
-            byte* voidPtr;
+            byte* property;
             uint num = 0;
             if (num < (uint) *(int*) ((byte*) pDev + 12))
             {
-                voidPtr = (byte*) pDev + 0x20;
+                property = (byte*) pDev + 0x20;
                 do
                 {
-                    pClass.InitProperty((_GUID*) (voidPtr - 16), (uint*) voidPtr, (char*) (voidPtr + 0x2ac));
+                    pClass.InitProperty((_GUID*) (property - 16), (uint*) property, (char*) (property + 0x2ac));
                     num = num + 1;
-                    voidPtr += 0x4bc;
+                    property += 0x4bc;
                 }
                 while (num < (uint) *(int*) ((byte*) pDev + 12));
             }
