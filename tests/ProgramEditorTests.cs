@@ -52,7 +52,7 @@ namespace ModbusSpecialUtility.Tests
                 Box(form).SelectionStart = before.Length;
                 ContextMenuStrip shown = form.ProgMenuAtCaret();
                 Assert.Same(menu == null ? null : Harness.Get<ContextMenuStrip>(form, menu), shown);
-                Assert.Equal((args, comma, space, noConst), (form.namberOfArg, form.cMS5_comma, form.bSpase, form.bNoConst));
+                Assert.Equal((args, comma, space, noConst), (form.namberOfArg, form.bConstComma, form.bSpase, form.bNoConst));
             }
         }
 

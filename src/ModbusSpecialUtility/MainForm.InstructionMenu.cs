@@ -20,10 +20,10 @@ namespace ModbusSpecialUtility {
             this.hint.Show(HintStr, this, point);
         }
 
-        private void InstrMenuClick(string HintStr) {
+        private void InstrMenuClick(string instruction) {
             int selptr = textBox1.SelectionStart;
-            textBox1.Text = textBox1.Text.Insert(selptr, HintStr);
-            textBox1.SelectionStart = HintStr.Length + selptr;
+            textBox1.Text = textBox1.Text.Insert(selptr, instruction);
+            textBox1.SelectionStart = instruction.Length + selptr;
             textBox1.SelectionLength = 0;
             textBox1.ScrollToCaret();
             contextMenuStripAddInstruction.Close();
@@ -262,7 +262,7 @@ namespace ModbusSpecialUtility {
         private void toolStripTextBox1_KeyDown(object sender, KeyEventArgs e) {
             if (e.KeyCode == Keys.Return) {
                 int selptr = textBox1.SelectionStart;
-                if (cMS5_comma) toolStripTextBox1.Text += ", ";
+                if (bConstComma) toolStripTextBox1.Text += ", ";
                 if (bSpase) toolStripTextBox1.Text = " " + toolStripTextBox1.Text;
                 textBox1.Text = textBox1.Text.Insert(selptr, toolStripTextBox1.Text);
                 textBox1.SelectionStart = toolStripTextBox1.Text.Length + selptr;
@@ -287,7 +287,7 @@ namespace ModbusSpecialUtility {
             if (e.KeyCode == Keys.Return) {
                 int selptr = textBox1.SelectionStart;
                 toolStripTextBox2.Text += "h";
-                if (cMS5_comma) toolStripTextBox2.Text += ", ";
+                if (bConstComma) toolStripTextBox2.Text += ", ";
                 if (bSpase) toolStripTextBox2.Text = " " + toolStripTextBox2.Text;
                 textBox1.Text = textBox1.Text.Insert(selptr, toolStripTextBox2.Text);
                 textBox1.SelectionStart = toolStripTextBox2.Text.Length + selptr;
@@ -311,7 +311,7 @@ namespace ModbusSpecialUtility {
         private void toolStripTextBox3_KeyDown(object sender, KeyEventArgs e) {
             if (e.KeyCode == Keys.Return) {
                 int selptr = textBox1.SelectionStart;
-                if (cMS5_comma) toolStripTextBox3.Text += ", ";
+                if (bConstComma) toolStripTextBox3.Text += ", ";
                 if (bSpase) toolStripTextBox3.Text = " " + toolStripTextBox3.Text;
                 textBox1.Text = textBox1.Text.Insert(selptr, toolStripTextBox3.Text);
                 textBox1.SelectionStart = toolStripTextBox3.Text.Length + selptr;
@@ -336,7 +336,7 @@ namespace ModbusSpecialUtility {
             if (e.KeyCode == Keys.Return) {
                 int selptr = textBox1.SelectionStart;
                 toolStripTextBox4.Text += "h";
-                if (cMS5_comma) toolStripTextBox4.Text += ", ";
+                if (bConstComma) toolStripTextBox4.Text += ", ";
                 if (bSpase) toolStripTextBox4.Text = " " + toolStripTextBox4.Text;
                 textBox1.Text = textBox1.Text.Insert(selptr, toolStripTextBox4.Text);
                 textBox1.SelectionStart = toolStripTextBox4.Text.Length + selptr;

@@ -63,7 +63,7 @@ namespace ModbusSpecialUtility
         }
 
         /// <summary>
-        /// The insertion menu that fits the text before the caret on its line, with namberOfArg, cMS5_comma,
+        /// The insertion menu that fits the text before the caret on its line, with namberOfArg, bConstComma,
         /// bSpase and bNoConst set for its handlers; null where none fits.
         /// </summary>
         internal ContextMenuStrip ProgMenuAtCaret()
@@ -88,7 +88,7 @@ namespace ModbusSpecialUtility
             }
             char form = ProgForms[op];
             int comma = rest.IndexOf(',');
-            this.cMS5_comma = false;
+            this.bConstComma = false;
             if (rest.Trim().Length == 0)
             {
                 this.bSpase = rest.Length == 0;
@@ -97,7 +97,7 @@ namespace ModbusSpecialUtility
                     this.namberOfArg = form == 'U' ? 1 : 2;
                     return this.contextMenuStripAddArg1;
                 }
-                this.cMS5_comma = form == 'F';
+                this.bConstComma = form == 'F';
                 return "TARF".IndexOf(form) >= 0 ? this.contextMenuStripAddConst : null;
             }
             if (comma < 0 || rest.Substring(0, comma).Trim().Length == 0 || rest.Substring(comma + 1).Trim().Length != 0)

@@ -155,7 +155,7 @@ namespace ModbusSpecialUtility
         public int y_pos;
         public int x_pos;
 
-	    public bool cMS5_comma;
+	    public bool bConstComma;
 	    public bool bSpase;
         public bool bNoConst;
         public ProgInstruction* programm;
