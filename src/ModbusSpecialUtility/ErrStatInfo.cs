@@ -76,7 +76,7 @@ namespace ModbusSpecialUtility
             this.UNKNOWN = 0;
         }
 
-        protected virtual void Dispose ([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose (bool disposing)
 
         {
         }

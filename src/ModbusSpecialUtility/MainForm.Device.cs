@@ -65,7 +65,6 @@ namespace ModbusSpecialUtility
             chbxCyclicPolling2.Text = "Stop polling";
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private bool NeedLoadInstrLists(ushort hw_Mj, ushort hw_Mn)
         {
             int num = hw_Mj;
@@ -162,13 +161,12 @@ namespace ModbusSpecialUtility
             this.сервисToolStripMenuItem.Enabled = false;
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool GetCyclePollingEnabled()
         {
             return this.FCyclePollingEnabled;
         }
 
-        public unsafe void SetCyclePollingEnabled([MarshalAs(UnmanagedType.U1)] bool _enable_value)
+        public unsafe void SetCyclePollingEnabled(bool _enable_value)
         {
             this.FCyclePollingEnabled = _enable_value;
             TQueueItem* queueItem = this.pSpotQueueItem;
@@ -608,7 +606,6 @@ namespace ModbusSpecialUtility
             this.the_same_device(0, 0, 0, 0);
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         public bool the_same_device(ushort hw_major, ushort hw_minor, ushort fw_major, ushort fw_minor)
         {
             if ((((hw_major == Module1.lastHwMajor) && (hw_minor == Module1.lastHwMinor)) && (fw_major == Module1.lastFwMajor)) && (fw_minor == Module1.lastFwMinor))

@@ -127,7 +127,6 @@ namespace ModbusSpecialUtility
             return "";
         }
 
-        [return: MarshalAs(UnmanagedType.U1)]
         private unsafe bool GetValueB ()
         {
             // Backs the bool editor. Any nonzero stored int means true, the same test format code
@@ -188,7 +187,7 @@ namespace ModbusSpecialUtility
         /// ignored. Otherwise a nonzero _errCode is shown in hex and zero means success. Example:
         /// true with 0x0B shows "…h write error, code Bh".
         /// </summary>
-        private void process_operation_result ([MarshalAs(UnmanagedType.U1)] bool operation_result, string reg_addr_str, byte _errCode)
+        private void process_operation_result (bool operation_result, string reg_addr_str, byte _errCode)
         {
             if (operation_result == false)
             {
@@ -232,7 +231,7 @@ namespace ModbusSpecialUtility
             return 0;
         }
 
-        protected virtual void Dispose ([MarshalAs(UnmanagedType.U1)] bool disposing)
+        protected virtual void Dispose (bool disposing)
 
         {
         }
@@ -267,9 +266,7 @@ namespace ModbusSpecialUtility
         [Category("Updating"), DisplayName("Enabled"), TypeConverter(typeof(BooleanTypeConverter)), Description("Enable register update with specified period")]
         public bool enable
         {
-            [return: MarshalAs(UnmanagedType.U1)]
             get { return this.ENABLE; }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 // The field is stored before queueing, so the getter, which reads only ENABLE,
@@ -310,9 +307,7 @@ namespace ModbusSpecialUtility
         {
             // Unlike dValue, this read ignores the format code and reflects only zero versus
             // nonzero.
-            [return: MarshalAs(UnmanagedType.U1)]
             get { return this.GetValueB(); }
-            [param: MarshalAs(UnmanagedType.U1)]
             set
             {
                 this.SetValueB(value);
